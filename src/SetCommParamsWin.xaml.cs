@@ -1,0 +1,7 @@
+using System.Windows;
+using System.IO.Ports;
+using System.Windows.Controls;
+
+namespace Miviro.SiriusConfig
+  {
+  }

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SiriusCfg
+{
+    public partial class App : Application
+    {
+    }
+}
