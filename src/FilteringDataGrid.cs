@@ -61,6 +61,17 @@ namespace Miviro.SiriusConfig
             set { SetValue(IsFilteringCaseSensitiveProperty, value); }
         }
 
+        /// <summary>
+        /// Whether the filter boxes show in the column headers.
+        /// </summary>
+        public static DependencyProperty FilteringVisibleColumnsProperty = DependencyProperty.Register("FilteringVisibleColumns", typeof(bool), typeof(FilteringDataGrid), new PropertyMetadata(true));
+
+        public bool FilteringVisibleColumns
+        {
+            get { return (bool)GetValue(FilteringVisibleColumnsProperty); }
+            set { SetValue(FilteringVisibleColumnsProperty, value); }
+        }
+
         public event EventHandler GridCheckBoxChanged;
 
         /// <summary>

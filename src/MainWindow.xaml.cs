@@ -10,7 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Miviro.SiriusConfig.Config.Sirius;
-using Miviro.SiriusConfig.Enums;
+using static Miviro.SiriusConfig.Enums;
 
 namespace Miviro.SiriusConfig
 {

@@ -1,4 +1,4 @@
-using Miviro.SiriusConfig.Enums;
+using static Miviro.SiriusConfig.Enums;
 using Miviro.SiriusConfig.Properties;
 using System;
 using System.Media;

@@ -43,6 +43,24 @@ namespace Miviro.SiriusConfig
         }
 
         /// <summary>
+        /// Identifies the NumberValue Dependency Property; it binds two-way by default.
+        /// </summary>
+        public static readonly DependencyProperty NumberValueProperty =
+            DependencyProperty.Register("NumberValue", typeof(int), typeof(NumberTextBox),
+            new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                new PropertyChangedCallback(OnCurrentReadingChanged),
+                new CoerceValueCallback(CoerceCurrentReading)));
+
+        /// <summary>
+        /// The number shown in this box.
+        /// </summary>
+        public int NumberValue
+        {
+            get { return (int)GetValue(NumberValueProperty); }
+            set { SetValue(NumberValueProperty, value); }
+        }
+
+        /// <summary>
         /// Identifies the MaxValue Dependency Property.
         /// </summary>
         public static readonly DependencyProperty MaxValueProperty =

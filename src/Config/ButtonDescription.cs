@@ -1,4 +1,4 @@
-using Miviro.SiriusConfig.Enums;
+using static Miviro.SiriusConfig.Enums;
 
 using System;
 using System.ComponentModel;

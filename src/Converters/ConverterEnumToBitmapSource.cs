@@ -5,7 +5,7 @@ using System.Windows.Interop;
 using System;
 using System.Windows;
 using System.Globalization;
-using Miviro.SiriusConfig.Enums;
+using static Miviro.SiriusConfig.Enums;
 
 
 namespace Miviro.SiriusConfig.Converters

@@ -4,7 +4,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Miviro.SiriusConfig.Config.Sirius.Enums;
+using static Miviro.SiriusConfig.Enums;
 namespace Miviro.SiriusConfig.Config.Sirius
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
-using Miviro.SiriusConfig.Config.RADE;
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -15,7 +14,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using Enums = Miviro.SiriusConfig.Config.Sirius.Enums;
+using Enums = Miviro.SiriusConfig.Enums;
 
 namespace Miviro.SiriusConfig.Config.Sirius
 {
@@ -93,7 +92,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                 while (Configuration.ButtonDescriptions.FirstOrDefault(x => x.ButtonNumber == i) != null)
                     ++i;
 
-                (e.NewItem as ButtonDescription).ButtonNumber = i;
+                (e.NewItem as Config.ButtonDescription).ButtonNumber = i;
             } 
             else
             {
@@ -101,7 +100,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                 // sequence.
                 int i = Configuration.ButtonDescriptions.Max(x => x.ButtonNumber) + 1;
 
-                (e.NewItem as ButtonDescription).ButtonNumber = i;
+                (e.NewItem as Config.ButtonDescription).ButtonNumber = i;
             }
         }
 
@@ -143,12 +142,12 @@ namespace Miviro.SiriusConfig.Config.Sirius
                         // Existing buttons are copied, so imported changes touch only the copies.
                         // Any return or exception before the final assignment leaves the
                         // configuration unchanged.
-                        SortedObservableCollection<ButtonDescription> buttons = new SortedObservableCollection<ButtonDescription>();
+                        SortedObservableCollection<Config.ButtonDescription> buttons = new SortedObservableCollection<Config.ButtonDescription>();
                         if (!overwrite)
                         {
                             foreach (var item in Configuration.ButtonDescriptions)
                             {
-                                ButtonDescription buttomItem = new ButtonDescription(item.ButtonNumber, item.Surname, item.Name, item.Code, item.ButtonType, item.Priority);
+                                Config.ButtonDescription buttomItem = new Config.ButtonDescription(item.ButtonNumber, item.Surname, item.Name, item.Code, item.ButtonType, item.Priority);
                                 buttons.Add(buttomItem);
                             }
                         }
@@ -177,7 +176,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                             string value;
                             ushort code;
                             bool priority;
-                            ButtonDescription toAdd;
+                            Config.ButtonDescription toAdd;
 
                             int what = 0; // 0 - not selected, 1 - yes to all, 2 - no to all
                             for (int row = 1; row <= worksheet.Dimension.End.Row; row++)
@@ -215,7 +214,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                                 else if ((flags & 0xC0) == 0xC0)
                                     buttonType = Enums.ButtonTypes.Orth;
 
-                                toAdd = new ButtonDescription(buttonNumber, surname, name, code, buttonType, priority);
+                                toAdd = new Config.ButtonDescription(buttonNumber, surname, name, code, buttonType, priority);
 
                                 // In overwrite mode rows are added as they stand, so a number
                                 // repeated in the sheet gives repeated rows.
@@ -225,7 +224,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                                 {
                                     // This also matches rows added earlier from the same sheet, so
                                     // a repeated number is compared against its first occurrence.
-                                    ButtonDescription original = buttons.FirstOrDefault(x => x.ButtonNumber == buttonNumber);
+                                    Config.ButtonDescription original = buttons.FirstOrDefault(x => x.ButtonNumber == buttonNumber);
 
                                     if (original == null)
                                         buttons.Add(toAdd);

@@ -1,6 +1,6 @@
-using Miviro.SiriusConfig.Config.Helpers;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Windows;
@@ -151,7 +151,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                                             buttonType = Enums.ButtonTypes.Br;
                                         else if ((r & 0x0C0) == 0xC0)
                                             buttonType = Enums.ButtonTypes.Orth;
-                                        var button = new ButtonDescription(i, xx[1].TrimEnd(), xx[2].TrimEnd(), ushort.Parse(xx[3]), buttonType, prioritu);
+                                        var button = new Config.ButtonDescription(i, xx[1].TrimEnd(), xx[2].TrimEnd(), ushort.Parse(xx[3]), buttonType, prioritu);
                                         // The collection is changed on the UI thread because it is
                                         // bound to WPF; the add is queued, so buttons may appear
                                         // after this method has returned true.
@@ -201,10 +201,8 @@ namespace Miviro.SiriusConfig.Config.Sirius
                     if (xx.Length > 1)
                     {
                         var key = xx[0];
-                        // DateTime.TryParse uses the current culture, so the "dd.MM.yyyy HH:mm:ss"
-                        // text written by SaveHistory reads back only where that culture accepts
-                        // it.
-                        if (DateTime.TryParse(key, out DateTime dt))
+                        // Read in the exact form that SaveHistory writes, whatever the culture.
+                        if (DateTime.TryParseExact(key, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dt))
                         {
                             // Exactly two fields pass the length check but xx[2] and xx[3] are
                             // read, so such lines throw and return false through the catch.
