@@ -1,0 +1,4 @@
+using Xunit;
+
+// SiriusConfiguration.Instance is shared by every test.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
