@@ -60,6 +60,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                 ButtonNumValidator validationRule = new ButtonNumValidator(Configuration.ButtonDescriptions);
                 validationRule.ValidationStep = ValidationStep.ConvertedProposedValue;
                 buttonDescriptionsDG.RowValidationRules.Add(validationRule);
+                Configuration.ButtonDescriptions.CollectionChanged += ButtonDescriptions_CollectionChanged;
             }
         }
 
@@ -96,9 +97,8 @@ namespace Miviro.SiriusConfig.Config.Sirius
             } 
             else
             {
-                // This branch needs at least one existing button, because Max throws on an empty
-                // sequence.
-                int i = Configuration.ButtonDescriptions.Max(x => x.ButtonNumber) + 1;
+                // The first button of an empty list gets number 1.
+                int i = Configuration.ButtonDescriptions.Select(x => x.ButtonNumber).DefaultIfEmpty(0).Max() + 1;
 
                 (e.NewItem as Config.ButtonDescription).ButtonNumber = i;
             }
@@ -305,6 +305,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                             ButtonNumValidator validationRule = new ButtonNumValidator(Configuration.ButtonDescriptions);
                             validationRule.ValidationStep = ValidationStep.ConvertedProposedValue;
                             buttonDescriptionsDG.RowValidationRules.Add(validationRule);
+                            Configuration.ButtonDescriptions.CollectionChanged += ButtonDescriptions_CollectionChanged;
                         }
                     }
                     catch (Exception ex)
