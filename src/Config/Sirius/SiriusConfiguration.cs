@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
@@ -172,7 +173,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
 
         #region Pager transfers
         private const int paramsSize = 26, buttonSize = 24, buttonsPerPage = 10, eventsPerPage = 8;
-        private readonly System.Collections.Generic.List<byte> received = new System.Collections.Generic.List<byte>();
+        private readonly List<byte> received = new List<byte>();
         private byte lastId;
 
         private void appendLog(string text)
@@ -256,7 +257,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
         /// Sends a request and returns the payload of the pager's response: up to three tries of
         /// one second each, then null with a log line.
         /// </summary>
-        private System.Collections.Generic.List<byte> exchange(Cmd cmd, Func<byte, byte[]> prepare)
+        private List<byte> exchange(Cmd cmd, Func<byte, byte[]> prepare)
         {
             lastId = (byte)(lastId % 255 + 1);
             byte[] request = prepare(lastId);
@@ -280,7 +281,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
             return null;
         }
 
-        private System.Collections.Generic.List<byte> exchange(Cmd cmd, params byte[] payload)
+        private List<byte> exchange(Cmd cmd, params byte[] payload)
         {
             return exchange(cmd, id => Datagram.Prepare(cmd, id, payload.ToList()));
         }
@@ -293,7 +294,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
             return done(cmd, exchange(cmd, payload));
         }
 
-        private bool done(Cmd cmd, System.Collections.Generic.List<byte> status)
+        private bool done(Cmd cmd, List<byte> status)
         {
             if (status == null)
                 return false;
@@ -305,7 +306,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
             return true;
         }
 
-        private static string text(System.Collections.Generic.IEnumerable<byte> bytes)
+        private static string text(IEnumerable<byte> bytes)
         {
             return Encoding.ASCII.GetString(bytes.ToArray()).TrimEnd();
         }
@@ -372,7 +373,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                 PagerUserSurname = text(parameters.Skip(16).Take(10));
                 ComProgress = 20;
 
-                var buttons = new System.Collections.Generic.List<Config.ButtonDescription>();
+                var buttons = new List<Config.ButtonDescription>();
                 for (int position = 0; ; position += buttonsPerPage)
                 {
                     var page = exchange(Cmd.readBtn, id => Datagram.Prepare(Cmd.readBtn, id, (byte)position, buttonsPerPage));
@@ -387,7 +388,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                 ButtonDescriptions.AddSorted(buttons);
                 ComProgress = 50;
 
-                var events = new System.Collections.Generic.List<HistoryEvent>();
+                var events = new List<HistoryEvent>();
                 for (int position = 0; ; position += eventsPerPage)
                 {
                     var page = exchange(Cmd.readEvents, id => Datagram.Prepare(Cmd.readEvents, id, (byte)position, eventsPerPage));
@@ -437,7 +438,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                     return false;
                 var records = ButtonDescriptions.Select(x => new[] { (byte)x.ButtonNumber }.Concat(text(x.Surname, 10)).Concat(text(x.Name, 10))
                     .Concat(new[] { (byte)x.Code, (byte)(x.Code >> 8), flags(x) })).ToList();
-                var parts = new System.Collections.Generic.List<PartSending>();
+                var parts = new List<PartSending>();
                 for (int position = 0; position == 0 || position < records.Count; position += buttonsPerPage)
                     parts.Add(new PartSending { PageNumber = position / buttonsPerPage, Buffer = records.Skip(position).Take(buttonsPerPage).SelectMany(x => x).ToArray() });
                 foreach (var part in parts)
