@@ -162,13 +162,19 @@ namespace Miviro.SiriusConfig.Config.Sirius
             var events = new SortedObservableCollection<HistoryEvent>();
             for (var month = new DateTime(from.Year, from.Month, 1); month <= to; month = month.AddMonths(1))
             {
-                if (File.Exists(ArchiveFileName(month)))
-                {
-                    TxtParserConfiguration.LoadHistory(new FileStream(ArchiveFileName(month), FileMode.Open, FileAccess.Read), events);
-                }
+                readArchiveMonth(month, events);
             }
             Archive.Clear();
             Archive.AddWithoutSorted(events.Where(x => x.EventTime >= from && x.EventTime <= to && (!useFilter || x.EventSource == filter)));
+        }
+
+        /// <summary>
+        /// Adds the events of the month's archive file, when there is one, to the collection.
+        /// </summary>
+        private static void readArchiveMonth(DateTime month, SortedObservableCollection<HistoryEvent> events)
+        {
+            if (File.Exists(ArchiveFileName(month)))
+                TxtParserConfiguration.LoadHistory(new FileStream(ArchiveFileName(month), FileMode.Open, FileAccess.Read), events);
         }
 
         #region Pager transfers
@@ -417,8 +423,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                 foreach (var month in CurrentHistory.Distinct(new DistinctHistoryEventComparer()).Select(x => x.EventTime).ToList())
                 {
                     var archived = new SortedObservableCollection<HistoryEvent>();
-                    if (File.Exists(ArchiveFileName(month)))
-                        TxtParserConfiguration.LoadHistory(new FileStream(ArchiveFileName(month), FileMode.Open, FileAccess.Read), archived);
+                    readArchiveMonth(month, archived);
                     CurrentHistory.AddSorted(archived);
                     SaveHistory(new FileStream(ArchiveFileName(month), FileMode.Create), FileTypes.TXT);
                     CurrentHistory.Remove(archived);
