@@ -304,6 +304,11 @@ namespace Miviro.SiriusConfig.Config.Sirius
             Configuration.LoadArchive(!string.IsNullOrEmpty(FilteringTextBox.Text), FilteringTextBox.Text, minDateTime, maxDateTime);
         }
 
+        private void FilteringTextBox_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            ValidateInput();
+        }
+
         // After the dates have been modified or filter text has been modified,
         // we need to check, if it forms a valid selection. If not, we
         // must disable the button to start archive loading
