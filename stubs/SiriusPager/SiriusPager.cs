@@ -1,9 +1,9 @@
 // Stand-in for the SIRIUS pager, a device that is not rebuilt here. It answers the serial protocol
-// of shared PROTOCOL.md from its own state, so that SIRIUScfg's transfers can run without a pager:
-// writeBtn really changes its button list, deleteFram really resets it, readEvents pages through
-// its events. Run it on one end of a serial line (a socat pty pair on Linux, a virtual null-modem
-// pair on Windows); while the pager is learning, a line "press CODE FLAGS" on standard input sends
-// the pressed button to the program.
+// that SiriusConfiguration's transfers speak from its own state, so that SIRIUScfg's transfers
+// can run without a pager: writeBtn really changes its button list, deleteFram really resets it,
+// readEvents pages through its events. Run it on one end of a serial line (a socat pty pair on
+// Linux, a virtual null-modem pair on Windows); while the pager is learning, a line
+// "press CODE FLAGS" on standard input sends the pressed button to the program.
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;
