@@ -103,8 +103,7 @@ namespace SIRIUScfg.Tests
         public void LoadArchiveReadsTheSpansMonthsAndFiltersBySource()
         {
             var months = new[] { new DateTime(2001, 1, 1), new DateTime(2001, 2, 1), new DateTime(2001, 3, 1) };
-            bool created = !Directory.Exists(SiriusConfiguration.ArchiveDirectory);
-            Directory.CreateDirectory(SiriusConfiguration.ArchiveDirectory);
+            using var archive = new ArchiveMonths(months);
             try
             {
                 Config.CurrentHistory.Clear();
@@ -126,14 +125,6 @@ namespace SIRIUScfg.Tests
             }
             finally
             {
-                foreach (var month in months)
-                {
-                    File.Delete(SiriusConfiguration.ArchiveFileName(month));
-                }
-                if (created)
-                {
-                    Directory.Delete(SiriusConfiguration.ArchiveDirectory);
-                }
                 Config.CurrentHistory.Clear();
                 Config.Archive.Clear();
             }

@@ -59,4 +59,28 @@ namespace SIRIUScfg.Tests
             Directory.Delete(folder, true);
         }
     }
+
+    /// <summary>
+    /// The archive files of the given months, removed at the end together with the archive folder
+    /// when this created it.
+    /// </summary>
+    public sealed class ArchiveMonths : IDisposable
+    {
+        private readonly DateTime[] months;
+        private readonly bool created = !Directory.Exists(SiriusConfiguration.ArchiveDirectory);
+
+        public ArchiveMonths(params DateTime[] months)
+        {
+            this.months = months;
+            Directory.CreateDirectory(SiriusConfiguration.ArchiveDirectory);
+        }
+
+        public void Dispose()
+        {
+            foreach (var month in months)
+                File.Delete(SiriusConfiguration.ArchiveFileName(month));
+            if (created)
+                Directory.Delete(SiriusConfiguration.ArchiveDirectory);
+        }
+    }
 }

@@ -32,8 +32,7 @@ namespace SIRIUScfg.Tests
         public void DownloadReadsEverythingAndArchivesTheEvents()
         {
             var months = new[] { new DateTime(2002, 5, 1), new DateTime(2002, 6, 1) };
-            bool created = !Directory.Exists(SiriusConfiguration.ArchiveDirectory);
-            Directory.CreateDirectory(SiriusConfiguration.ArchiveDirectory);
+            using var archive = new ArchiveMonths(months);
             File.WriteAllLines(SiriusConfiguration.ArchiveFileName(months[0]), new[] { "01.05.2002 07:00:00;1;9;Drive" });
             using var line = new PagerLine();
             try
@@ -62,10 +61,6 @@ namespace SIRIUScfg.Tests
             }
             finally
             {
-                foreach (var month in months)
-                    File.Delete(SiriusConfiguration.ArchiveFileName(month));
-                if (created)
-                    Directory.Delete(SiriusConfiguration.ArchiveDirectory);
                 Config.CurrentHistory.Clear();
             }
         }
