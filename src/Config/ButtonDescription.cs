@@ -153,34 +153,6 @@ namespace Miviro.SiriusConfig.Config
 			this.ButtonType = btnType;
 		}
 
-		/// <summary>
-		/// The type that bits 6 and 7 of the flags of the configuration file, the xlsx list and the
-		/// pager give: 0x80 is Br, 0xC0 Orth, and anything else Tl. Bit 0 is the priority.
-		/// </summary>
-		public static ButtonTypes TypeFromFlags(int flags)
-		{
-			if ((flags & 0xC0) == 0x80)
-				return ButtonTypes.Br;
-			if ((flags & 0xC0) == 0xC0)
-				return ButtonTypes.Orth;
-			return ButtonTypes.Tl;
-		}
-
-		/// <summary>
-		/// The flags that TypeFromFlags reads back: Tl 0x40, Br 0x80, Orth 0xC0, plus 0x01 for priority.
-		/// </summary>
-		public Byte GetFlags()
-		{
-			Byte flags = Priority ? (Byte)0x01 : (Byte)0x00;
-			if (ButtonType == ButtonTypes.Tl)
-				flags |= 0x40;
-			else if (ButtonType == ButtonTypes.Br)
-				flags |= 0x80;
-			else if (ButtonType == ButtonTypes.Orth)
-				flags |= 0xC0;
-			return flags;
-		}
-
 		private void onPropertyChanged(String propName)
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propName));

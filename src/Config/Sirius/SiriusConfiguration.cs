@@ -322,9 +322,29 @@ namespace Miviro.SiriusConfig.Config.Sirius
             return Encoding.ASCII.GetBytes((value ?? string.Empty).PadRight(size).Substring(0, size));
         }
 
+        /// <summary>
+        /// Bit 0 is the priority, bits 6 and 7 the type, as in the configuration file.
+        /// </summary>
         private static Config.ButtonDescription button(int number, string surname, string name, ushort code, byte flags)
         {
-            return new Config.ButtonDescription(number, surname, name, code, Config.ButtonDescription.TypeFromFlags(flags), (flags & 0x01) > 0);
+            ButtonTypes buttonType = ButtonTypes.Tl;
+            if ((flags & 0xC0) == 0x80)
+                buttonType = ButtonTypes.Br;
+            else if ((flags & 0xC0) == 0xC0)
+                buttonType = ButtonTypes.Orth;
+            return new Config.ButtonDescription(number, surname, name, code, buttonType, (flags & 0x01) > 0);
+        }
+
+        private static byte flags(Config.ButtonDescription button)
+        {
+            byte flags = button.Priority ? (byte)0x01 : (byte)0x00;
+            if (button.ButtonType == ButtonTypes.Tl)
+                flags |= 0x40;
+            else if (button.ButtonType == ButtonTypes.Br)
+                flags |= 0x80;
+            else if (button.ButtonType == ButtonTypes.Orth)
+                flags |= 0xC0;
+            return flags;
         }
 
         private byte[] parameterBlock()
@@ -422,7 +442,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                 if (!command(Cmd.writeParams, parameterBlock()))
                     return false;
                 var records = ButtonDescriptions.Select(x => new[] { (byte)x.ButtonNumber }.Concat(text(x.Surname, 10)).Concat(text(x.Name, 10))
-                    .Concat(new[] { (byte)x.Code, (byte)(x.Code >> 8), x.GetFlags() })).ToList();
+                    .Concat(new[] { (byte)x.Code, (byte)(x.Code >> 8), flags(x) })).ToList();
                 var parts = new List<PartSending>();
                 for (int position = 0; position == 0 || position < records.Count; position += buttonsPerPage)
                     parts.Add(new PartSending { PageNumber = position / buttonsPerPage, Buffer = records.Skip(position).Take(buttonsPerPage).SelectMany(x => x).ToArray() });

@@ -208,7 +208,11 @@ namespace Miviro.SiriusConfig.Config.Sirius
                                 // Orth, and anything else, including 0x40 and an unparsed 0, gives
                                 // Tl. For example, 0xC1 (193) is a priority Orth button.
                                 priority = (flags & 0x1) > 0;
-                                Enums.ButtonTypes buttonType = Config.ButtonDescription.TypeFromFlags(flags);
+                                Enums.ButtonTypes buttonType = Enums.ButtonTypes.Tl;
+                                if ((flags & 0xC0) == 0x80)
+                                    buttonType = Enums.ButtonTypes.Br;
+                                else if ((flags & 0xC0) == 0xC0)
+                                    buttonType = Enums.ButtonTypes.Orth;
 
                                 toAdd = new Config.ButtonDescription(buttonNumber, surname, name, code, buttonType, priority);
 
@@ -361,7 +365,14 @@ namespace Miviro.SiriusConfig.Config.Sirius
                                 // These flags must stay the inverse of the import decoding. For
                                 // example, a priority Br button is written as 0x81 (129), and Tl
                                 // is written as 0x40.
-                                byte flags = item.GetFlags();
+                                byte flags = (byte)(item.Priority ? 0x1 : 0x0);
+
+                                if (item.ButtonType == Enums.ButtonTypes.Tl)
+                                    flags |= 0x40;
+                                else if (item.ButtonType == Enums.ButtonTypes.Br)
+                                    flags |= 0x80;
+                                else if (item.ButtonType == Enums.ButtonTypes.Orth)
+                                    flags |= 0xC0;
 
                                 worksheet.Cells[row++, 5].Value = flags;
                             }

@@ -146,7 +146,11 @@ namespace Miviro.SiriusConfig.Config.Sirius
                                         // the type, e.g. 0x81 reads as Br with priority, and 0x40
                                         // or 0x00 both fall back to Tl.
                                         bool prioritu = (r & 0x01) > 0;
-                                        Enums.ButtonTypes buttonType = Config.ButtonDescription.TypeFromFlags(r);
+                                        Enums.ButtonTypes buttonType = Enums.ButtonTypes.Tl;
+                                        if ((r & 0x0C0) == 0x80)
+                                            buttonType = Enums.ButtonTypes.Br;
+                                        else if ((r & 0x0C0) == 0xC0)
+                                            buttonType = Enums.ButtonTypes.Orth;
                                         var button = new Config.ButtonDescription(i, xx[1].TrimEnd(), xx[2].TrimEnd(), ushort.Parse(xx[3]), buttonType, prioritu);
                                         // The collection is changed on the UI thread because it is
                                         // bound to WPF; the add is queued, so buttons may appear
@@ -250,7 +254,13 @@ namespace Miviro.SiriusConfig.Config.Sirius
                     {
                         // Flags mirror the load: Tl sets 0x40, Br 0x80, Orth 0xC0, plus 0x01 for
                         // priority; e.g. an Orth button with priority writes 193.
-                        byte x = d.GetFlags();
+                        byte x = d.Priority ? (byte)0x01 : (byte)0x00;
+                        if (d.ButtonType == Enums.ButtonTypes.Tl)
+                            x |= 0x40;
+                        else if (d.ButtonType == Enums.ButtonTypes.Br)
+                            x |= 0x80;
+                        else if (d.ButtonType == Enums.ButtonTypes.Orth)
+                            x |= 0xC0;
 
                         // Field order is surname then name, matching the loader's xx[1] and xx[2].
                         writer.WriteLine("TL." + d.ButtonNumber.ToString() + "; " + d.Surname + "; " + d.Name + "; " + d.Code.ToString() + "; " + x);
