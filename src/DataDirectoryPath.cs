@@ -7,8 +7,8 @@ using System.Text;
 namespace Miviro.SiriusConfig
 {
     /// <summary>
-    /// The data folder is resolved once by the static constructor. Only Set_isRadomnetApp with
-    /// false reruns Init, so later changes to the settings are not picked up otherwise.
+    /// The data folder is resolved once by the static constructor. Only Set_isRadomnetApp reruns
+    /// Init, so later changes to the settings are not picked up otherwise.
     /// </summary>
     public static class DataDirectoryPath
     {
@@ -182,13 +182,13 @@ namespace Miviro.SiriusConfig
         public static void Set_isRadomnetApp(bool isRadomnetAppIn = true, string nonRadomnetSystemIdIn = "")
         {
             isRadomnetApp = isRadomnetAppIn;
-            // Passing true only sets the flag without rerunning Init, so the stored paths keep
-            // their earlier root. Passing false with no id removes the third folder level.
+            // Init reruns either way, so the stored paths take the new root. Passing false with no
+            // id removes the third folder level.
             if (!isRadomnetApp)
             {
                 nonRadomnetSystemId = nonRadomnetSystemIdIn;
-                Init();
             }
+            Init();
         }
 
     }
