@@ -71,8 +71,8 @@ namespace Miviro.SiriusConfig
 
 
     /// <summary>
-    /// Replaces and saves the settings; if saving fails the previous object is restored, so Setting
-    /// always matches the last file written.
+    /// Replaces and saves the settings; if saving fails the previous object is restored and written
+    /// again, so a half-written or unsecured file does not keep the rejected settings.
     /// </summary>
     public bool Actualize(T newSetting)
       {
@@ -87,6 +87,7 @@ namespace Miviro.SiriusConfig
         else
           {
           Setting = back;
+          saveToXml();
           return false;
           }
         }
