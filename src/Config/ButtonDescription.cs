@@ -29,11 +29,11 @@ namespace Miviro.SiriusConfig.Config
 			get => buttonNumber;
 			set
 			{
+				// Values below 1 are stored as 1, so the setter can never produce
+				// UnsetButtonIndex.
+				if (value < 1) { value = 1; }
 				if (buttonNumber != value)
 				{
-					// Values below 1 are stored as 1, so the setter can never produce
-					// UnsetButtonIndex.
-					if (value < 1) { value = 1; }
 					buttonNumber = value;
 					onPropertyChanged(nameof(ButtonNumber));
 				}
