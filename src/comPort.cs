@@ -115,7 +115,9 @@ namespace Miviro.SiriusConfig
                 }
                 else
                 {
-                    return null;
+                    // After Close the port is gone; Open below rebuilds it with the same 4096-byte
+                    // buffer.
+                    buffer = new byte[4096];
                 }
             }
 
