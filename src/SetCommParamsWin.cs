@@ -37,9 +37,9 @@ namespace Miviro.SiriusConfig
       {
       try
         {
-        // Substring(0, 3) throws for any port name shorter than three characters, and the catch
-        // below then leaves the dialog uninitialised.
-        SerialCOMPorts = SerialPort.GetPortNames().Where(x => x.Substring(0, 3).ToUpper() == "COM").ToList();
+        // Only names starting with COM are listed; a shorter name is skipped rather than left to
+        // throw, which would leave the dialog uninitialised.
+        SerialCOMPorts = SerialPort.GetPortNames().Where(x => x.ToUpper().StartsWith("COM")).ToList();
 
         // Keying by the port number sorts numerically, giving COM2 before COM10, and drops
         // duplicate names.
