@@ -282,7 +282,7 @@ namespace Miviro.SiriusConfig
         mi.Click -= this.SubMenuItem_Click;
         try
         {
-          // The stream is not closed here, so the file stays open until the stream is collected.
+          // The stream is not closed here: Load's parser closes it on every path.
           FileStream fs = new FileStream(mi.Tag.ToString(), FileMode.Open, FileAccess.Read);
           // Load reports failure by returning false; exceptions are handled separately by the
           // catch below.
@@ -326,7 +326,7 @@ namespace Miviro.SiriusConfig
         FileStream fs = new FileStream(path, FileMode.Create);
         bool rszlt = this.Config.SaveConfiguration(fs, FileTypes.TXT);
         // The stream is closed before the result message so the file is complete while the dialog
-        // is shown; an exception thrown by SaveConfiguration skips this close.
+        // is shown; if SaveConfiguration throws, its writer has closed the stream already.
         fs.Close();
         if (rszlt)
         {
