@@ -29,36 +29,32 @@ namespace Miviro.SiriusConfig.Converters
             if (value == null)
                 return null;
 
-            // Only the first run of digits counts, so "-5" parses as 5 and "12a34" as 12.
+            // Only the first run of digits counts, so "-5" parses as 5 and "12a34" as 12. An
+            // empty field counts as 0, boxed as the target's type below.
             Regex r = new Regex("[0-9]+");
             var text = r.Match(value.ToString()).Value;
 
             if (string.IsNullOrEmpty(text))
-                return 0;
+                text = "0";
 
             if (targetType.FullName == "System.UInt16")
             {
                 uint output;
-                // A digit run beyond uint range fails TryParse and leaves 0, rather than clamping
-                // to 65535.
-                uint.TryParse(text, out output);
-
-                if (output > 65535)
+                // The text holds digits only, so TryParse fails only beyond uint range, which
+                // clamps to 65535 as well.
+                if (!uint.TryParse(text, out output) || output > 65535)
                     return (UInt16)65535;
 
-                // The value returned here is a boxed uint, not UInt16.
-                return output;
+                return (UInt16)output;
             }
             else if (targetType.FullName == "System.Byte")
             {
-                byte output;
-                // Byte.TryParse fails above 255 and leaves output at 0, so "300" becomes 0.
-                byte.TryParse(text, out output);
-
-                if (output > 255)
+                uint output;
+                // Parsed as uint, so "300" clamps to 255 instead of failing byte's range.
+                if (!uint.TryParse(text, out output) || output > 255)
                     return (Byte)255;
 
-                return output;
+                return (Byte)output;
             }
 
             return 0;
