@@ -41,16 +41,17 @@ namespace Miviro.SiriusConfig.Converters
 
             // Only the first run of hex digits is taken, so "0x1F" yields "0" and "1F zz" yields
             // "1F".
-            Regex r = new Regex("[0-9|a-fA-F]+");
+            Regex r = new Regex("[0-9a-fA-F]+");
             var text = r.Match(value.ToString()).Value;
 
             if (string.IsNullOrEmpty(text))
             {
-                // Parameter "true" lets an empty field bind as null instead of zero.
+                // Parameter "true" lets an empty field bind as null instead of zero, which is
+                // then parsed below so that it takes the target's type.
                 if (parameter != null && parameter.ToString().Equals("true"))
                     return null;
 
-                return 0;
+                text = "0";
             }
 
             if (targetType.FullName == "System.UInt64")
@@ -62,10 +63,12 @@ namespace Miviro.SiriusConfig.Converters
             }
             else
             {
-                // Every target other than UInt64 receives a boxed Int64.
+                // Every other target receives the Int64 converted to its own type, or to the
+                // underlying type of a nullable one; a value out of its range throws, and the
+                // binding keeps the old value.
                 Int64 output = 0;
                 Int64.TryParse(text, System.Globalization.NumberStyles.HexNumber, culture, out output);
-                return output;
+                return System.Convert.ChangeType(output, Nullable.GetUnderlyingType(targetType) ?? targetType, culture);
             }
         }
     }
