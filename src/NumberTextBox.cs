@@ -8,7 +8,8 @@ namespace Miviro.SiriusConfig
 {
     /// <summary>
     /// A text box that accepts only integer text within MinValue to MaxValue. It corrects the text
-    /// as it changes and supports Up/Down keys and Ctrl+wheel stepping.
+    /// as it changes, a value below MinValue once the focus leaves, and supports Up/Down keys and
+    /// Ctrl+wheel stepping.
     /// </summary>
     public class NumberTextBox : TextBox
     {
@@ -173,8 +174,8 @@ namespace Miviro.SiriusConfig
             base.OnMouseWheel(e);
 
             // The wheel changes the value only while Ctrl is held, and Handled stops the parent
-            // from scrolling. Here the range is not checked before the change, so OnTextChanged
-            // clamps the result afterwards.
+            // from scrolling. As with the Up and Down keys, the value steps only while it is
+            // inside the range, so it never overflows past int.MaxValue or int.MinValue.
             if (Keyboard.Modifiers.HasFlag(ModifierKeys.Control))
             {
                 int number;
@@ -182,11 +183,11 @@ namespace Miviro.SiriusConfig
                 {
                     if (e.Delta > 0)
                     {
-                        number++;
+                        if (number < MaxValue) number++;
                     }
                     else
                     {
-                        number--;
+                        if (number > MinValue) number--;
                     }
                     Text = number.ToString();
                 }
@@ -244,6 +245,14 @@ namespace Miviro.SiriusConfig
         {
         }
 
+        protected override void OnLostKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnLostKeyboardFocus(e);
+            int number;
+            if (int.TryParse(Text, out number) && number < MinValue)
+                Text = MinValue.ToString();
+        }
+
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             if (this.IsInitialized)
@@ -285,7 +294,9 @@ namespace Miviro.SiriusConfig
                         }
                     }
                     else
-                    if (number < MinValue)
+                    // While the box has focus a value below MinValue is kept, so that with
+                    // MinValue 10 a typed "1" can grow into "15"; OnLostKeyboardFocus raises it.
+                    if (number < MinValue && !IsKeyboardFocused)
                     {
                         string str = MinValue.ToString();
                         if (CaretIndex > str.Length)
