@@ -126,7 +126,7 @@ namespace Miviro.SiriusConfig
         /// <summary>
         /// Only text boxes inside a column header update filters. Red means some filter, not
         /// necessarily this one, has a mode prefix without a usable term, such as "#5" or a lone
-        /// "\".
+        /// "\", or that the filters could not be applied to the view.
         /// </summary>
         private void OnTextChanged(Object sender, TextChangedEventArgs e)
         {
@@ -188,8 +188,10 @@ namespace Miviro.SiriusConfig
                         // Создаем команду
                         RoutedCommand showCommand = new RoutedCommand("HelpCommand", typeof(FilteringDataGrid));
                         // The binding sits on the text box, so the help item, which targets the
-                        // box, reaches ExecuteHelpCommand.
+                        // box, reaches ExecuteHelpCommand. The earlier menu's binding, the only
+                        // other one the header box holds, is dropped so that they do not pile up.
                         CommandBinding showCommandBinding = new CommandBinding(showCommand, ExecuteHelpCommand);
+                        targetTextBox.CommandBindings.Clear();
                         targetTextBox.CommandBindings.Add(showCommandBinding);
 
                         ContextMenu contextMenu = new ContextMenu();
@@ -440,12 +442,12 @@ namespace Miviro.SiriusConfig
                                 }
 
                                 // Dotted keys walk nested properties, e.g. "A.B" reads the item's
-                                // A and then that value's B.
+                                // A and then that value's B; a null A leaves the value null.
                                 String[] keys = columnKeyText.Split('.');
                                 var value = item;
                                 foreach (var key in keys)
                                 {
-                                    value = GetPropertyValue(value, key);
+                                    value = value != null ? GetPropertyValue(value, key) : null;
                                 }
                                 string? valueText = value != null ? value.ToString() : null;
 
@@ -528,7 +530,7 @@ namespace Miviro.SiriusConfig
                                                 }
                                                 else
                                                 {
-                                                    showItem &= !valueText.Contains(filterText);
+                                                    showItem &= !valueText.ToLower().StartsWith(filterText.ToLower());
                                                 }
                                             }
 
@@ -539,7 +541,7 @@ namespace Miviro.SiriusConfig
                                         {
                                             if (!String.IsNullOrEmpty(valueText))
                                             {
-                                                showItem &= !valueText.ToLower().Contains(filterText.ToLower());
+                                                showItem &= !valueText.Contains(filterText);
                                             }
 
                                             continue;
@@ -578,7 +580,7 @@ namespace Miviro.SiriusConfig
                                             }
                                             else
                                             {
-                                                showItem &= valueText.Contains(filterText);
+                                                showItem &= valueText.ToLower().StartsWith(filterText.ToLower());
                                             }
                                         }
                                         else
@@ -589,7 +591,7 @@ namespace Miviro.SiriusConfig
                                     {
                                         if (!String.IsNullOrEmpty(valueText))
                                         {
-                                            showItem &= valueText.ToLower().Contains(filterText.ToLower());
+                                            showItem &= valueText.Contains(filterText);
                                         }
                                         else
                                             showItem = false;
@@ -610,7 +612,7 @@ namespace Miviro.SiriusConfig
                         return showItem;
                     };
                 }
-                catch (Exception) { }
+                catch (Exception) { isfilterTextComplete = false; }
 
                 // With no rows left, the widths of visible columns are saved once and then spread
                 // evenly, e.g. an ActualWidth of 900 over 3 counted columns gives 300 each. The
