@@ -225,14 +225,13 @@ namespace Miviro.SiriusConfig
 
     public static bool IsValidCode(string code)
       {
-      // The pipe and caret inside the class are literal, so '|' and '^' also count as valid.
-      Regex r = new Regex("[^0-9|^A]+");
+      Regex r = new Regex("[^0-9A]+");
       return !r.IsMatch(code);
       }
 
     public static bool IsValidCodeHex(string code)
       {
-      Regex r = new Regex("[^0-9|^A-F]+");  // ^A-F přidáno proto, aby zakazalo zadávat extended kódy
+      Regex r = new Regex("[^0-9A-F]+");  // A-F přidáno proto, aby zakazalo zadávat extended kódy
       return !r.IsMatch(code);
       }
 
@@ -265,7 +264,10 @@ namespace Miviro.SiriusConfig
         }
 
       if (e.Text == " ")      // zakázání mezer
+        {
         e.Handled = true;
+        return;
+        }
 
       Regex r = new Regex(regexStr);
 
@@ -282,8 +284,8 @@ namespace Miviro.SiriusConfig
 
       if (!string.IsNullOrEmpty(selectedText))
         {
-        // Replace swaps every occurrence of the selected text, not only the selection itself.
-        text = obj.Text.Replace(selectedText, e.Text);
+        // Only the selection itself is replaced, not other occurrences of the same text.
+        text = obj.Text.Remove(obj.SelectionStart, obj.SelectionLength).Insert(obj.SelectionStart, e.Text);
         }
       else
         {
@@ -291,7 +293,10 @@ namespace Miviro.SiriusConfig
         }
 
       if (text.Length > maxLength)
+        {
         e.Handled = true;
+        return;
+        }
 
       if (acceptHex)
         {
