@@ -74,6 +74,8 @@ namespace Miviro.SiriusConfig.Converters
             // Runs after CreateBitmapSourceFromHBitmap because the handle must stay valid until
             // that copy is made.
             DllImports.DeleteObject(hBitmap);
+            // The GDI+ bitmap from ToBitmap holds a handle of its own, released here as well.
+            result.Dispose();
             return wpfBitmap;
         }
 
