@@ -20,10 +20,10 @@ namespace Miviro.SiriusConfig
       string fontFamily = "Tahoma";
       double fontSize = 14;
 
-      var styleTextBox = new Style(typeof(TextBlock));
-      styleTextBox.Setters.Add(new Setter(TextBlock.FontFamilyProperty, new FontFamily(fontFamily)));
-      styleTextBox.Setters.Add(new Setter(TextBlock.FontSizeProperty, fontSize));
-      dict.Add(typeof(TextBlock), styleTextBox);
+      var styleTextBlock = new Style(typeof(TextBlock));
+      styleTextBlock.Setters.Add(new Setter(TextBlock.FontFamilyProperty, new FontFamily(fontFamily)));
+      styleTextBlock.Setters.Add(new Setter(TextBlock.FontSizeProperty, fontSize));
+      dict.Add(typeof(TextBlock), styleTextBlock);
 
 
       var styleButton = new Style(typeof(Button));
@@ -31,15 +31,15 @@ namespace Miviro.SiriusConfig
       styleButton.Setters.Add(new Setter(Button.FontSizeProperty, fontSize));
       dict.Add(typeof(Button), styleButton);
 
-      var styleTextBox1 = new Style(typeof(TextBox));
-      styleTextBox1.Setters.Add(new Setter(TextBox.FontFamilyProperty, new FontFamily(fontFamily)));
-      styleTextBox1.Setters.Add(new Setter(TextBox.FontSizeProperty, fontSize));
-      dict.Add(typeof(TextBox), styleTextBox1);
+      var styleTextBox = new Style(typeof(TextBox));
+      styleTextBox.Setters.Add(new Setter(TextBox.FontFamilyProperty, new FontFamily(fontFamily)));
+      styleTextBox.Setters.Add(new Setter(TextBox.FontSizeProperty, fontSize));
+      dict.Add(typeof(TextBox), styleTextBox);
 
-      var styleDataGrid = new Style(typeof(DataGridCell));
-      styleDataGrid.Setters.Add(new Setter(DataGridCell.FontFamilyProperty, new FontFamily(fontFamily)));
-      styleDataGrid.Setters.Add(new Setter(DataGridCell.FontSizeProperty, fontSize));
-      dict.Add(typeof(DataGridCell), styleDataGrid);
+      var styleDataGridCell = new Style(typeof(DataGridCell));
+      styleDataGridCell.Setters.Add(new Setter(DataGridCell.FontFamilyProperty, new FontFamily(fontFamily)));
+      styleDataGridCell.Setters.Add(new Setter(DataGridCell.FontSizeProperty, fontSize));
+      dict.Add(typeof(DataGridCell), styleDataGridCell);
 
       var styleMenuItem = new Style(typeof(MenuItem));
       styleMenuItem.Setters.Add(new Setter(MenuItem.FontFamilyProperty, new FontFamily(fontFamily)));
