@@ -93,65 +93,65 @@ namespace Miviro.SiriusConfig.Config.Sirius
                 {
                     // The separator is semicolon plus space, matching what SaveConfiguration
                     // writes; a value containing "; " is cut at that point.
-                    string[] xx = line.Split(new String[] { "; " }, StringSplitOptions.None);
-                    if (xx.Length > 1)
+                    string[] fields = line.Split(new String[] { "; " }, StringSplitOptions.None);
+                    if (fields.Length > 1)
                     {
-                        switch (xx[0])
+                        switch (fields[0])
                         {
                             case "SerialNum":
-                                SiriusConfiguration.Instance.SerialNum = xx[1];
+                                SiriusConfiguration.Instance.SerialNum = fields[1];
                                 break;
                             case "PagerUserName":
                                 // Names are trimmed only at the end, so leading spaces survive a
                                 // load.
-                                SiriusConfiguration.Instance.PagerUserName = xx[1].TrimEnd();
+                                SiriusConfiguration.Instance.PagerUserName = fields[1].TrimEnd();
                                 break;
                             case "PagerUserSurname":
-                                SiriusConfiguration.Instance.PagerUserSurname = xx[1].TrimEnd();
+                                SiriusConfiguration.Instance.PagerUserSurname = fields[1].TrimEnd();
                                 break;
                             case "PagerActiveTime":
                                 // byte.Parse throws for values outside 0 to 255 or non-numeric
                                 // text; the catch below turns that into false.
-                                SiriusConfiguration.Instance.PagerActiveTime = byte.Parse(xx[1]);
+                                SiriusConfiguration.Instance.PagerActiveTime = byte.Parse(fields[1]);
                                 break;
                             case "PagerVibrateTime":
-                                SiriusConfiguration.Instance.PagerVibrateTime = byte.Parse(xx[1]);
+                                SiriusConfiguration.Instance.PagerVibrateTime = byte.Parse(fields[1]);
                                 break;
                             case "PagerBeepTime":
-                                SiriusConfiguration.Instance.PagerBeepTime = byte.Parse(xx[1]);
+                                SiriusConfiguration.Instance.PagerBeepTime = byte.Parse(fields[1]);
                                 break;
                             case "PagerAlarmNotifyTime":
-                                SiriusConfiguration.Instance.PagerAlarmNotifyTime = byte.Parse(xx[1]);
+                                SiriusConfiguration.Instance.PagerAlarmNotifyTime = byte.Parse(fields[1]);
                                 break;
                             case "PagerMaxNotifications":
-                                SiriusConfiguration.Instance.PagerMaxNotifications = byte.Parse(xx[1]);
+                                SiriusConfiguration.Instance.PagerMaxNotifications = byte.Parse(fields[1]);
                                 break;
                             case "FeatureFlags":
-                                SiriusConfiguration.Instance.FeatureFlags = byte.Parse(xx[1]);
+                                SiriusConfiguration.Instance.FeatureFlags = byte.Parse(fields[1]);
                                 break;
                             default:
                                 // Button lines look like "TL.<number>; surname; name; code;
                                 // flags", with the number taken from after the three-character
                                 // prefix.
-                                if (xx[0].StartsWith("TL."))
+                                if (fields[0].StartsWith("TL."))
                                 {
                                     int i;
-                                    // Only three fields are checked here, but xx[3] and xx[4] are
-                                    // read, so a line with three or four fields throws and is
-                                    // logged as an error.
-                                    if (int.TryParse(xx[0].Remove(0, 3), out i) && xx.Length > 2)
+                                    // Only three fields are checked here, but fields[3] and
+                                    // fields[4] are read, so a line with three or four fields
+                                    // throws and is logged as an error.
+                                    if (int.TryParse(fields[0].Remove(0, 3), out i) && fields.Length > 2)
                                     {
-                                        int r = int.Parse(xx[4]);
+                                        int flags = int.Parse(fields[4]);
                                         // Bit 0 of the flags is the priority; bits 6 and 7 give
                                         // the type, e.g. 0x81 reads as Br with priority, and 0x40
                                         // or 0x00 both fall back to Tl.
-                                        bool prioritu = (r & 0x01) > 0;
+                                        bool priority = (flags & 0x01) > 0;
                                         Enums.ButtonTypes buttonType = Enums.ButtonTypes.Tl;
-                                        if ((r & 0x0C0) == 0x80)
+                                        if ((flags & 0x0C0) == 0x80)
                                             buttonType = Enums.ButtonTypes.Br;
-                                        else if ((r & 0x0C0) == 0xC0)
+                                        else if ((flags & 0x0C0) == 0xC0)
                                             buttonType = Enums.ButtonTypes.Orth;
-                                        var button = new Config.ButtonDescription(i, xx[1].TrimEnd(), xx[2].TrimEnd(), ushort.Parse(xx[3]), buttonType, prioritu);
+                                        var button = new Config.ButtonDescription(i, fields[1].TrimEnd(), fields[2].TrimEnd(), ushort.Parse(fields[3]), buttonType, priority);
                                         // The collection is changed on the UI thread because it is
                                         // bound to WPF; the add is queued, so buttons may appear
                                         // after this method has returned true.
@@ -165,7 +165,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
 
                                 // Any key not listed and not starting with "TL." is an error and
                                 // stops the load.
-                                SiriusConfiguration.Instance.Log += $"Chyba při čtení konfigurace: - klíč '{xx[0].ToUpper()}'";
+                                SiriusConfiguration.Instance.Log += $"Chyba při čtení konfigurace: - klíč '{fields[0].ToUpper()}'";
                                 return false;
                         }
                         return true;
@@ -197,16 +197,17 @@ namespace Miviro.SiriusConfig.Config.Sirius
             {
                 if (!String.IsNullOrEmpty(line))
                 {
-                    string[] xx = line.Split(new String[] { ";" }, StringSplitOptions.None);
-                    if (xx.Length > 1)
+                    string[] fields = line.Split(new String[] { ";" }, StringSplitOptions.None);
+                    if (fields.Length > 1)
                     {
-                        var key = xx[0];
+                        var key = fields[0];
                         // Read in the exact form that SaveHistory writes, whatever the culture.
                         if (DateTime.TryParseExact(key, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dt))
                         {
-                            // Exactly two fields pass the length check but xx[2] and xx[3] are
-                            // read, so such lines throw and return false through the catch.
-                            var _event = new HistoryEvent(dt, xx[1], xx[2], xx[3]);
+                            // Exactly two fields pass the length check but fields[2] and
+                            // fields[3] are read, so such lines throw and return false through
+                            // the catch.
+                            var _event = new HistoryEvent(dt, fields[1], fields[2], fields[3]);
                             events.AddSorted(_event); // přidá uživateli události vzestupně podle času
                             return true;
                         }
@@ -254,16 +255,17 @@ namespace Miviro.SiriusConfig.Config.Sirius
                     {
                         // Flags mirror the load: Tl sets 0x40, Br 0x80, Orth 0xC0, plus 0x01 for
                         // priority; e.g. an Orth button with priority writes 193.
-                        byte x = d.Priority ? (byte)0x01 : (byte)0x00;
+                        byte flags = d.Priority ? (byte)0x01 : (byte)0x00;
                         if (d.ButtonType == Enums.ButtonTypes.Tl)
-                            x |= 0x40;
+                            flags |= 0x40;
                         else if (d.ButtonType == Enums.ButtonTypes.Br)
-                            x |= 0x80;
+                            flags |= 0x80;
                         else if (d.ButtonType == Enums.ButtonTypes.Orth)
-                            x |= 0xC0;
+                            flags |= 0xC0;
 
-                        // Field order is surname then name, matching the loader's xx[1] and xx[2].
-                        writer.WriteLine("TL." + d.ButtonNumber.ToString() + "; " + d.Surname + "; " + d.Name + "; " + d.Code.ToString() + "; " + x);
+                        // Field order is surname then name, matching the loader's fields[1] and
+                        // fields[2].
+                        writer.WriteLine("TL." + d.ButtonNumber.ToString() + "; " + d.Surname + "; " + d.Name + "; " + d.Code.ToString() + "; " + flags);
                     }
                 }
                 return true;
