@@ -147,8 +147,8 @@ namespace Miviro.SiriusConfig.Config.Sirius
                         {
                             foreach (var item in Configuration.ButtonDescriptions)
                             {
-                                Config.ButtonDescription buttomItem = new Config.ButtonDescription(item.ButtonNumber, item.Surname, item.Name, item.Code, item.ButtonType, item.Priority);
-                                buttons.Add(buttomItem);
+                                Config.ButtonDescription buttonItem = new Config.ButtonDescription(item.ButtonNumber, item.Surname, item.Name, item.Code, item.ButtonType, item.Priority);
+                                buttons.Add(buttonItem);
                             }
                         }
 
@@ -249,7 +249,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                                             case 2: // no to all
                                                 continue;
                                             default: // not selected - need to ask user
-                                                string mesage = $" U tlačítka č. {buttonNumber} se liší některý z parametrů. \r\n" +
+                                                string message = $" U tlačítka č. {buttonNumber} se liší některý z parametrů. \r\n" +
                                                     $" Původní nastavení: \r\n" +
                                                     "     '" + $"{buttonNumber}' | '{actSurname}' | '{actName}' | '{original.Code}' | '{(original.Priority ? "Ano" : "Ne")}' | '{Enums.GetInfo(original.ButtonType)}' \r\n" +
                                                     " Nové nastavení: \r\n" +
@@ -259,7 +259,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
                                                 // only for this row. Cancel returns before the
                                                 // configuration is replaced, so earlier answers are
                                                 // discarded too.
-                                                switch (MessageBoxWpf.Show(mesage, "Rozdílná definice tlačítka", Enums.WPFMessageBoxButtons.YesNoYesAllNoAllCancel, Enums.WPFMessageBoxImage.Question, Enums.WPFMessageBoxResult.Yes))
+                                                switch (MessageBoxWpf.Show(message, "Rozdílná definice tlačítka", Enums.WPFMessageBoxButtons.YesNoYesAllNoAllCancel, Enums.WPFMessageBoxImage.Question, Enums.WPFMessageBoxResult.Yes))
                                                 {
                                                     case Enums.WPFMessageBoxResult.Yes:
                                                         original.Surname = surname;
