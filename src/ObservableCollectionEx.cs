@@ -49,11 +49,11 @@ namespace Miviro.SiriusConfig
                 // Walk thru invocation list
                 foreach (NotifyCollectionChangedEventHandler handler in delegates)
                 {
-                    DispatcherObject dispacherObject = handler.Target as DispatcherObject;
+                    DispatcherObject dispatcherObject = handler.Target as DispatcherObject;
                     // If the subscriber is a DispatcherObject and different thread
-                    if (dispacherObject != null && dispacherObject.Dispatcher.CheckAccess() == false)
+                    if (dispatcherObject != null && dispatcherObject.Dispatcher.CheckAccess() == false)
                         // Invoke handler in the target dispatcher's thread
-                        dispacherObject.Dispatcher.Invoke(DispatcherPriority.DataBind, handler, this, e);
+                        dispatcherObject.Dispatcher.Invoke(DispatcherPriority.DataBind, handler, this, e);
                     else  // Execute handler as is
                         handler(this, e);
                 }
