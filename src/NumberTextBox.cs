@@ -17,7 +17,7 @@ namespace Miviro.SiriusConfig
         /// This holds the caret position saved when a minus sign is typed. OnTextChanged adds it
         /// back to the caret and then resets it to -1.
         /// </summary>
-        private int carretPos;
+        private int caretPos;
 
         /// <summary>
         /// Clamps a reading into MinValue to MaxValue. For example, with bounds 0 to 10, the value
@@ -231,7 +231,7 @@ namespace Miviro.SiriusConfig
             {//simulate right to left writing
                 // The minus sign is inserted at index 0. The old caret offset is saved so that
                 // OnTextChanged can move the caret back after the character is inserted.
-                carretPos = CaretIndex;
+                caretPos = CaretIndex;
                 CaretIndex = 0;
                 base.OnPreviewTextInput(e);
             }
@@ -257,12 +257,12 @@ namespace Miviro.SiriusConfig
         {
             if (this.IsInitialized)
             {
-                // carretPos starts at 0 because field defaults are 0, not -1, so the first change
+                // caretPos starts at 0 because field defaults are 0, not -1, so the first change
                 // after initialisation adds 0 and then sets it to -1.
-                if (carretPos > -1)
+                if (caretPos > -1)
                 { //correct the setting
-                    CaretIndex += carretPos;
-                    carretPos = -1;
+                    CaretIndex += caretPos;
+                    caretPos = -1;
                 }
 
                 // Empty text is replaced with "0" and selected, so the next digit typed replaces
@@ -314,7 +314,7 @@ namespace Miviro.SiriusConfig
                 }
                 else
                 {//the wrongly typed characters are removed again
-                    int carretIndex = CaretIndex;
+                    int caretIndex = CaretIndex;
 
                     // Unparseable text, such as a lone "-", has each inserted segment removed
                     // again, and the caret moves back by the same length, never below 0.
@@ -323,10 +323,10 @@ namespace Miviro.SiriusConfig
                         if (change.AddedLength > 0)
                         {
                             Text = Text.Remove(change.Offset, change.AddedLength);
-                            carretIndex -= change.AddedLength;
+                            caretIndex -= change.AddedLength;
                         }
                     }
-                    CaretIndex = Math.Max(0, carretIndex);
+                    CaretIndex = Math.Max(0, caretIndex);
                 }
             }
 
