@@ -20,9 +20,9 @@ namespace Miviro.SiriusConfig
 
     public SettingManager(string fileName)
       {
-      Type tt = typeof(T);     //Získání typu T - je-li atribut - [DataContract] OK, v opačném případě, vygeneruje exception
-      var attpom = tt.GetCustomAttributes(typeof(DataContractAttribute), true);
-      if (attpom == null || attpom.Length == 0)
+      Type type = typeof(T);     //Získání typu T - je-li atribut - [DataContract] OK, v opačném případě, vygeneruje exception
+      var attributes = type.GetCustomAttributes(typeof(DataContractAttribute), true);
+      if (attributes == null || attributes.Length == 0)
         throw new FormatException("Generický typ musí obsahovat atribut [DataContract]");
 
       // fileName is relative to the data directory.
@@ -47,8 +47,8 @@ namespace Miviro.SiriusConfig
           {
           using (var fileReader = XmlReader.Create(appSettingsFileName))
             {
-            DataContractSerializer sercom = new DataContractSerializer(typeof(T));
-            this.Setting = (T)sercom.ReadObject(fileReader);
+            DataContractSerializer serializer = new DataContractSerializer(typeof(T));
+            this.Setting = (T)serializer.ReadObject(fileReader);
             }
           }
         }
@@ -60,10 +60,10 @@ namespace Miviro.SiriusConfig
       //Nepodařilo se načíst ze souboru -> vytvářím default
       if ((object)Setting == null)
         {
-        Type tt = typeof(T);
+        Type type = typeof(T);
         // Assembly.CreateInstance needs a public parameterless constructor on T; otherwise it
         // returns null or throws.
-        Setting = (T)tt.Assembly.CreateInstance(tt.FullName);
+        Setting = (T)type.Assembly.CreateInstance(type.FullName);
         saveToXml();
         }
       }
@@ -119,8 +119,8 @@ namespace Miviro.SiriusConfig
 
         using (var fileWriter = XmlWriter.Create(appSettingsFileName, settings))
           {
-          DataContractSerializer sercom = new DataContractSerializer(typeof(T));
-          sercom.WriteObject(fileWriter, Setting);
+          DataContractSerializer serializer = new DataContractSerializer(typeof(T));
+          serializer.WriteObject(fileWriter, Setting);
           }
 
         // Granting access after every write keeps the file writable for every user, including when
