@@ -42,11 +42,11 @@ namespace Miviro.SiriusConfig
 
         public static bool IsFileNameValid(string fileName)
         {
-            char[] invalidPathChars = System.IO.Path.GetInvalidFileNameChars();
+            char[] invalidFileNameChars = System.IO.Path.GetInvalidFileNameChars();
 
             foreach (char currChar in fileName)
             {
-                foreach (char badChar in invalidPathChars)
+                foreach (char badChar in invalidFileNameChars)
                 {
                     if (currChar == badChar)
                     {
@@ -65,11 +65,11 @@ namespace Miviro.SiriusConfig
         {
             StringBuilder sb = new StringBuilder();
 
-            char[] invalidPathChars = System.IO.Path.GetInvalidFileNameChars();
+            char[] invalidFileNameChars = System.IO.Path.GetInvalidFileNameChars();
 
             foreach (char currChar in fileName)
             {
-                if (!invalidPathChars.Contains(currChar))
+                if (!invalidFileNameChars.Contains(currChar))
                 {
                     sb.Append(currChar); // vše OK, zachová se
                 }
