@@ -209,10 +209,10 @@ namespace Miviro.SiriusConfig
         List<string> folders = Directory.GetDirectories(root).ToList();
         folders.ForEach(x =>
           {
-            var h = x.Replace(root, string.Empty);
+            var folderName = x.Replace(root, string.Empty);
             // The help folder and the archive folder sit in the same root but are not device
             // folders, so they are left out of the menu.
-            if (!h.Equals("SIRIUScfg") && !h.Equals("Archiv"))
+            if (!folderName.Equals("SIRIUScfg") && !folderName.Equals("Archiv"))
             {
               MenuItem mi = new MenuItem
               {
@@ -244,22 +244,22 @@ namespace Miviro.SiriusConfig
         // File names are timestamps in yyMMddHHmmss form, so sorting the names in descending order
         // lists the newest configuration first; for example 240315101500 comes before
         // 240301093000.
-        List<string> folders = Directory.GetFiles(root, "*.txt").OrderByDescending(x => x).ToList();
-        folders.ForEach(x =>
+        List<string> files = Directory.GetFiles(root, "*.txt").OrderByDescending(x => x).ToList();
+        files.ForEach(x =>
         {
-          var h = x.Replace(root, string.Empty).Replace(".txt", string.Empty);
+          var header = x.Replace(root, string.Empty).Replace(".txt", string.Empty);
           DateTime d = DateTime.MinValue;
-          DateTime.TryParseExact(h, "yyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out d);
+          DateTime.TryParseExact(header, "yyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out d);
           // A name that does not parse leaves d at MinValue, and the raw file name is shown
           // instead of a formatted date.
           if (d > DateTime.MinValue)
           {
-            h = d.ToString("dd.MM.yyyy HH:mm:ss");
+            header = d.ToString("dd.MM.yyyy HH:mm:ss");
           }
 
           MenuItem smi = new MenuItem
           {
-            Header = h,
+            Header = header,
             Tag = x
           };
 
@@ -324,11 +324,11 @@ namespace Miviro.SiriusConfig
         // same file because of FileMode.Create.
         path = path + DateTime.Now.ToString("yyMMddHHmmss") + ".txt";
         FileStream fs = new FileStream(path, FileMode.Create);
-        bool rszlt = this.Config.SaveConfiguration(fs, FileTypes.TXT);
+        bool saved = this.Config.SaveConfiguration(fs, FileTypes.TXT);
         // The stream is closed before the result message so the file is complete while the dialog
         // is shown; if SaveConfiguration throws, its writer has closed the stream already.
         fs.Close();
-        if (rszlt)
+        if (saved)
         {
           MessageBoxWpf.Show("Konfigurace byla úspěšně uložena", "Ukládání konfigurace", WPFMessageBoxButtons.OK, WPFMessageBoxImage.Information, WPFMessageBoxResult.Ok, GetWindow(this), false);
         }
@@ -675,21 +675,21 @@ namespace Miviro.SiriusConfig
     private void GenerateDeviceHelp()
     {
       // The manual is expected in the SIRIUScfg subfolder, the same one that the load menu hides.
-      string b = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"MIVIRO\SIRIUScfg\SIRIUScfg\");
-      string h = b + "SIRIUS-navod k obsluze.pdf";
+      string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"MIVIRO\SIRIUScfg\SIRIUScfg\");
+      string helpFile = folder + "SIRIUS-navod k obsluze.pdf";
 
-      if (File.Exists(h))
+      if (File.Exists(helpFile))
       {
         new Process
         {
           // UseShellExecute opens the PDF with whatever program the system associates with the
           // file type.
-          StartInfo = { FileName = h, UseShellExecute = true }
+          StartInfo = { FileName = helpFile, UseShellExecute = true }
         }.Start();
       }
       else
       {
-        MessageBoxWpf.Show("Ve složce\r\n" + b + "\r\nchybí soubor\r\nSIRIUS-navod k obsluze.pdf", "Upozornění", WPFMessageBoxButtons.OK, WPFMessageBoxImage.Warning, false);
+        MessageBoxWpf.Show("Ve složce\r\n" + folder + "\r\nchybí soubor\r\nSIRIUS-navod k obsluze.pdf", "Upozornění", WPFMessageBoxButtons.OK, WPFMessageBoxImage.Warning, false);
       }
     }
 
