@@ -167,7 +167,7 @@ namespace Miviro.SiriusConfig.Config.Sirius
         /// An open dialog with existence checks off lets the user type a new file name. An existing
         /// file is overwritten, not merged.
         /// </summary>
-        private void btnExportButtons_Click(object sender, RoutedEventArgs e)
+        private void btnExportEvents_Click(object sender, RoutedEventArgs e)
         {
             // Cancel any edit in progress in the grid
             DependencyObjectExtensions.CancelEditingDataGrid(historyDG);
