@@ -258,7 +258,7 @@ namespace Miviro.SiriusConfig
             // stays empty.
             if (longMsgAndCopyEnabled || message.Length > 2400)
             {
-                messageTextBox.Visibility = Visibility.Collapsed;
+                messageTextBlock.Visibility = Visibility.Collapsed;
                 MessageLong = message;
                 messageLongTextBox.Visibility = Visibility.Visible;
             }
