@@ -825,10 +825,9 @@ namespace Miviro.SiriusConfig
             {
                 // A middle press over a TextBlock shows its text in a tooltip, which cell_MouseUp
                 // closes on release.
-                if (e.MouseDevice.Target != null && e.MouseDevice.Target is TextBlock)
+                if (e.MouseDevice.Target is TextBlock textBlock)
                 {
-                    string strT = (e.MouseDevice.Target as TextBlock??throw new Exception()).Text;
-                    ToolTip toolTip = new ToolTip { Content = strT };
+                    ToolTip toolTip = new ToolTip { Content = textBlock.Text };
                     ToolTip = toolTip;
                     toolTip.IsOpen = true;
                 }
