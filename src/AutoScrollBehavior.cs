@@ -48,9 +48,9 @@ namespace Miviro.SiriusConfig
       // Only a change of the content height scrolls down; scrolling by the user leaves the extent
       // unchanged and is not undone. Growth of, say, 16 pixels from a new log line moves the view
       // to the bottom.
-      if (e.ExtentHeightChange != 0 && sender is ScrollViewer)
+      if (e.ExtentHeightChange != 0 && sender is ScrollViewer scrollViewer)
       {
-        (sender as ScrollViewer).ScrollToBottom();
+        scrollViewer.ScrollToBottom();
       }
     }
 
