@@ -28,16 +28,15 @@ namespace Miviro.SiriusConfig
             // cell-level rule receives the item itself.
             if (bindingGroup != null && bindingGroup.Items != null && bindingGroup.Items.Count > 0)
             {
-                ButtonDescription loopDescription = bindingGroup.Items[0] as ButtonDescription;
-                if (ButtonDescriptions.Count(x => x.ButtonNumber.Equals(loopDescription.ButtonNumber)) > 1)
+                ButtonDescription editedDescription = bindingGroup.Items[0] as ButtonDescription;
+                if (ButtonDescriptions.Count(x => x.ButtonNumber.Equals(editedDescription.ButtonNumber)) > 1)
                 {
                     return new ValidationResult(false, "V seznamu je duplicita v číslech tlačítek.");
                 }
             }
-            else if (value is ButtonDescription)
+            else if (value is ButtonDescription editedDescription)
             {
-                ButtonDescription loopDescription = value as ButtonDescription;
-                if (ButtonDescriptions.Count(x => x.ButtonNumber.Equals(loopDescription.ButtonNumber)) > 1)
+                if (ButtonDescriptions.Count(x => x.ButtonNumber.Equals(editedDescription.ButtonNumber)) > 1)
                 {
                     return new ValidationResult(false, "V seznamu je duplicita v číslech tlačítek.");
                 }
