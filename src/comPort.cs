@@ -172,7 +172,7 @@ namespace Miviro.SiriusConfig
 
             // Trims to the received length: 12 bytes read into the 4096-byte buffer give a 12-byte
             // array.
-            value = ((IEnumerable<byte>)buffer).Take(actualLength).ToArray();
+            value = buffer.Take(actualLength).ToArray();
             return value;
         }
 
