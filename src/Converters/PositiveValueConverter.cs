@@ -42,8 +42,8 @@ namespace Miviro.SiriusConfig.Converters
                 uint output;
                 // The text holds digits only, so TryParse fails only beyond uint range, which
                 // clamps to 65535 as well.
-                if (!uint.TryParse(text, out output) || output > 65535)
-                    return (UInt16)65535;
+                if (!uint.TryParse(text, out output) || output > UInt16.MaxValue)
+                    return UInt16.MaxValue;
 
                 return (UInt16)output;
             }
@@ -51,8 +51,8 @@ namespace Miviro.SiriusConfig.Converters
             {
                 uint output;
                 // Parsed as uint, so "300" clamps to 255 instead of failing byte's range.
-                if (!uint.TryParse(text, out output) || output > 255)
-                    return (Byte)255;
+                if (!uint.TryParse(text, out output) || output > Byte.MaxValue)
+                    return Byte.MaxValue;
 
                 return (Byte)output;
             }
