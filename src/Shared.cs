@@ -179,8 +179,7 @@ namespace Miviro.SiriusConfig
     public static string HexToBinary(string hexvalue)
       {
       // Leading zeros are not kept: "0F" gives "1111". Input beyond Int32 range throws.
-      string binaryval = Convert.ToString(Convert.ToInt32(hexvalue, 16), 2);
-      return binaryval;
+      return Convert.ToString(Convert.ToInt32(hexvalue, 16), 2);
       }
 
 
